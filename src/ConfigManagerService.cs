@@ -178,15 +178,11 @@ namespace PRIDALIN.TeleData
                     // For these commands the first parameter must be the numeric task key. A
                     // non-numeric key throws; an empty array throws IndexOutOfRangeException.
                     if (!uint.TryParse(parameters[0], out key)) throw new ArgumentException("Wrong argument.", "Key");
-                    // When more parameters follow, the key is dropped and the rest are shifted
-                    // down by one.
-                    if (parameters.Length > 1) 
+                    // The key is dropped and any parameters that follow are shifted down by one.
+                    this.parameters = new string[parameters.Length - 1];
+                    for(int i = 1; i < parameters.Length; i++)
                     {
-                        this.parameters = new string[parameters.Length - 1];
-                        for(int i = 1; i < parameters.Length; i++)
-                        {
-                            this.parameters[i - 1] = parameters[i];
-                        }
+                        this.parameters[i - 1] = parameters[i];
                     }
                     break;
                 default:
@@ -517,7 +513,7 @@ namespace PRIDALIN.TeleData
 
         public override string ToString()
         {
-            return "command=" + command.ToString() + (key == 0 ? "" : "id=" + key);
+            return "command=" + command.ToString() + (key == 0 ? "" : ", id=" + key);
         }
     }
 

@@ -157,6 +157,7 @@ namespace PRIDALIN.TeleData
                 // LOG_FileName and ".log". Path.Combine joins only the folder and the date part;
                 // the rest is appended directly.
                 string strFullNameWithExt = Path.Combine(LOG_FilePath == "" ? Application.StartupPath : LOG_FilePath, file_created.ToString("yyyy.MM.dd.")) + LOG_FileName.Trim() + ".log";
+                Directory.CreateDirectory(LOG_FilePath == "" ? Application.StartupPath : LOG_FilePath);
                 sw = new StreamWriter(strFullNameWithExt, true, System.Text.Encoding.Default);
             }
             catch
