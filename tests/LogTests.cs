@@ -11,9 +11,9 @@ namespace Tests
     {
         private string folder = Path.Combine(Path.GetTempPath(), "log-test-" + Guid.NewGuid().ToString("N"));
 
-        private string ReadToday(string name)
+        private string ReadToday(string folder, string name)
         {
-            return File.ReadAllText(Path.Combine(this.folder, DateTime.Now.ToString("yyyy.MM.dd.") + name + ".log"));
+            return File.ReadAllText(Path.Combine(folder, DateTime.Now.ToString("yyyy.MM.dd.") + name + ".log"));
         }
 
         [Fact]
@@ -24,8 +24,7 @@ namespace Tests
             log.Write("first\nsecond", Log.eCategory.Info);
             log.Dispose();
 
-            this.folder = Path.Combine(this.folder, "new");
-            string[] lines = this.ReadToday("probe").Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string[] lines = this.ReadToday(Path.Combine(this.folder, "new"), "probe").Replace("\r", "").Split('\n');
             Assert.EndsWith("Info: Log: =============================== start ===============================", lines[1]);
             Assert.Matches(@"^\d\d\.\d\d\.\d\d \d\d:\d\d:\d\d\.\d{3}  Info: first$", lines[2]);
             Assert.Equal(new string(' ', 29) + "second", lines[3]);
@@ -53,7 +52,7 @@ namespace Tests
             }
             log.Dispose();
 
-            string file = this.ReadToday("route");
+            string file = this.ReadToday(this.folder, "route");
             Assert.Contains("Warning: to console", console.ToString());
             Assert.DoesNotContain("narrowed away", console.ToString() + file);
             Assert.DoesNotContain("Warning", file);
@@ -69,7 +68,7 @@ namespace Tests
             log.Write("worker", "Run", new Exception("outer", new InvalidOperationException("inner")), Log.eCategory.Error);
             log.Dispose();
 
-            Assert.Contains("Error: worker: Run - outer" + Environment.NewLine + new string(' ', 30) + "inner", this.ReadToday("chain"));
+            Assert.Contains("Error: worker: Run - outer\n" + new string(' ', 30) + "inner", this.ReadToday(this.folder, "chain"));
         }
 
         [Fact]
