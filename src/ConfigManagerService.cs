@@ -749,6 +749,7 @@ namespace PRIDALIN.TeleData
                 if (File.Exists(path))
                 {
                     langid = lang_id;
+                    reader.Close();
                     reader = new XmlTextReader(path);
                     reader.XmlResolver = null;
                     xml.Load(reader);

@@ -23,9 +23,9 @@ namespace PRIDALIN.TeleData
             {
                 string path = "";
                 // The development prefix is chosen only when the current directory contains the
-                // fixed build folder. Every other location uses "..".
+                // fixed build folder, in any letter case. Every other location uses "..".
                 string env_path = Environment.CurrentDirectory;
-                if (env_path.Contains("C:\\DATA\\projekty\\TeleData\\bin\\debug"))
+                if (env_path.IndexOf("C:\\DATA\\projekty\\TeleData\\bin\\debug", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     path = path_debug_correction_develop;
                 }

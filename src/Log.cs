@@ -277,7 +277,7 @@ namespace PRIDALIN.TeleData
                     // diff is the prefix length, and dots is that many spaces. Continuation lines
                     // of a multi-line message are indented under the message text, for example by
                     // 29 spaces for Info.
-                    int diff = logentry.Length - message.Length;
+                    int diff = logentry.Length - message.Trim().Length;
                     string dots = "                                                                                                    ".Substring(0, diff);
                     if (sw != null )
                     {
