@@ -526,7 +526,7 @@ namespace PRIDALIN.TeleData
         /// </summary>
         uint key = uint.MaxValue;
         e_results result = e_results.failed;
-        string desctiption = "";
+        string description = "";
         e_task_status task_status = e_task_status.unknown;
         byte progress = 0;
         string process_status = "unknown";
@@ -535,12 +535,12 @@ namespace PRIDALIN.TeleData
 
         public Response()
         {
-            desctiption = "Unknown description, possible DEBUG.";
+            description = "Unknown description, possible DEBUG.";
         }
 
         public Response(string description)
         {
-            this.desctiption = description;
+            this.description = description;
         }
       
         /// <summary>
@@ -578,7 +578,7 @@ namespace PRIDALIN.TeleData
 
         public string Description
         {
-            get { return desctiption; }       
+            get { return description; }       
         }
 
         public string TaskStatus
@@ -622,7 +622,7 @@ namespace PRIDALIN.TeleData
                 {
                     message += "result=" + result.ToString();
                     // A description is sent only for failed results.
-                    message += (result == e_results.failed ? "&description=" + desctiption : "");
+                    message += (result == e_results.failed ? "&description=" + description : "");
                     message += this.isValidKey ? "&id=" + key : "";
                     // Task and process fields are sent only once task_status is known.
                     if (this.task_status != e_task_status.unknown)
@@ -641,7 +641,7 @@ namespace PRIDALIN.TeleData
 
         public override string ToString()
         {
-            return "result=" + result.ToString() + (result == e_results.failed ? ", description=" + desctiption : "") +
+            return "result=" + result.ToString() + (result == e_results.failed ? ", description=" + description : "") +
                 (isValidKey ? ", id=" + key : "");
         }
     }
