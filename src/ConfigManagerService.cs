@@ -225,7 +225,7 @@ namespace PRIDALIN.TeleData
                             // out of the constructor.
                             case "command": this.command = (e_commands)Enum.Parse(typeof(e_commands), parameter.value); break;
                             // Hyphens are removed so that a value like "TK-400" matches TK400.
-                            case "card": this.card = (e_cards)Enum.Parse(typeof(e_cards), (parameter.value).Replace("-", "")); break;
+                            case "card": this.card = (e_cards)Enum.Parse(typeof(e_cards), parameter.value.Replace("-", "")); break;
                             case "protocol": this.protocol = (e_protocols)Enum.Parse(typeof(e_protocols), parameter.value); break;
                             case "id": this.key = uint.Parse(parameter.value); break;
                             case "comm_line": this.comm_line = (e_comm_lines)Enum.Parse(typeof(e_comm_lines), parameter.value); break;
@@ -627,8 +627,8 @@ namespace PRIDALIN.TeleData
                     // Task and process fields are sent only once task_status is known.
                     if (this.task_status != e_task_status.unknown)
                     {
-                        message += "&task_status=" + TaskStatus.ToString();
-                        message += "&process_status=" + ProcessStatus.ToString();
+                        message += "&task_status=" + TaskStatus;
+                        message += "&process_status=" + ProcessStatus;
                         message += "&process_description=" + this.process_description;
                         message += "&progress=" + Progress.ToString();
                     }

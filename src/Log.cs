@@ -203,10 +203,6 @@ namespace PRIDALIN.TeleData
                 if (sw != null) this.Write(this, "Odstranění starých logů:", e.Message, Log.eCategory.Error, Log.eDestination.File);
                 this.Write(this, "Odstranění starých logů:", e.Message, Log.eCategory.Error, Log.eDestination.Console | Log.eDestination.MessageBox | Log.eDestination.EventLog);
             }
-            finally
-            {
-                if (dInfo != null) dInfo = null;
-            }
         }
         #endregion
 
@@ -319,10 +315,6 @@ namespace PRIDALIN.TeleData
             }
             catch
             {
-            }
-            finally
-            {
-                
             }
         }
 
