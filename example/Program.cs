@@ -27,7 +27,6 @@ namespace Example
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                if (line.Trim() == "") continue;
                 try
                 {
                     Request request = new Request(line);
